@@ -1072,13 +1072,13 @@ public class Manager : MonoBehaviour {
 		// With countGames starting at 0: call 1 shows an interstitial, call 2 shows the SendStat
 		// ad, then every odd call shows an interstitial. Called on start, on back and when the
 		// shop opens.
+		countGames++;
 		if (countGames == 2) {
 			GetComponent<SendStat> ().showAD ();
 		} else if (countGames % 2 != 0) {
 			GetComponent<Admob> ().GameOver ();
 			Debug.Log ("Show inter");
 		}
-		countGames++;
 	}
 
 	// Проверка барахла
@@ -1330,7 +1330,6 @@ public class Manager : MonoBehaviour {
 			StopCoroutine (runSoundCor);
 		}
 			
-		rotateArrows ();
 		allRoad.Clear ();
 		allBlocks.Clear ();
 		allGrass.Clear ();
@@ -1428,6 +1427,7 @@ public class Manager : MonoBehaviour {
 		startMotion = false;
 		stopMotion = false;
 		speedCamera = 0;
+		rotateArrows ();
 		countObjects = 0;
 		// Matches the value set when braking reaches zero speed.
 		speedConst = 0.9f;
