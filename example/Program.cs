@@ -16,7 +16,7 @@ public static class Program {
 
 	static void Main ()
 	{
-		Manager manager = BuildScene ();
+		Manager manager = buildScene ();
 		bool quit = false;
 		Application.quitting += () => quit = true;
 		SceneManager.Frame (frame);
@@ -28,7 +28,7 @@ public static class Program {
 	}
 
 	// Новая сцена с объектами, которые ищут скрипты игры; арт - пустые заглушки
-	public static Manager BuildScene ()
+	public static Manager buildScene ()
 	{
 		SceneManager.NewScene ();
 		GameObject camera = child (null, "Main Camera", 0, 10, 0);

@@ -36,7 +36,7 @@ public class GameTests : IDisposable {
 
 	private void start ()
 	{
-		manager = Program.BuildScene ();
+		manager = Program.buildScene ();
 		SceneManager.Frame (Program.frame);
 	}
 
