@@ -39,13 +39,17 @@ namespace UnityEngine {
 	// Хранится в маленьком текстовом файле, строка "ключ=число"
 	public static class PlayerPrefs {
 		public static string file = "playerprefs.txt";
+		// Прочитанный файл, чтобы не читать его каждый кадр
+		private static string loaded;
+		private static Dictionary<string, int> prefs;
 
 		private static Dictionary<string, int> read ()
 		{
-			if (!File.Exists (file)) {
-				return new Dictionary<string, int> ();
+			if (loaded != file) {
+				loaded = file;
+				prefs = File.Exists (file) ? File.ReadAllLines (file).Select (line => line.Split ('=')).ToDictionary (pair => pair [0], pair => int.Parse (pair [1])) : new Dictionary<string, int> ();
 			}
-			return File.ReadAllLines (file).Select (line => line.Split ('=')).ToDictionary (pair => pair [0], pair => int.Parse (pair [1]));
+			return prefs;
 		}
 
 		public static int GetInt (string key)
@@ -57,8 +61,7 @@ namespace UnityEngine {
 
 		public static void SetInt (string key, int value)
 		{
-			Dictionary<string, int> prefs = read ();
-			prefs [key] = value;
+			read () [key] = value;
 			File.WriteAllLines (file, prefs.Select (pair => pair.Key + "=" + pair.Value));
 		}
 	}
