@@ -409,6 +409,9 @@ public class Manager : MonoBehaviour {
 				// Уменьшение скорости
 				if (speedCamera > 0) {
 					speedCamera = speedCamera - speedConst;
+					if (speedCamera < 0) {
+						speedCamera = 0;
+					}
 
 					// Движение звука
 					if (startS.isPlaying) {
@@ -695,6 +698,7 @@ public class Manager : MonoBehaviour {
 				if (allBlocks [i].transform.position.z + destroyConst < gameObject.transform.position.z) {
 					Destroy (allBlocks [i]);
 					allBlocks.Remove (allBlocks [i]);
+					i--;
 				}
 			}
 		}
@@ -705,6 +709,7 @@ public class Manager : MonoBehaviour {
 				if (allRoad [i].transform.position.z + destroyConst < gameObject.transform.position.z) {
 					Destroy (allRoad [i]);
 					allRoad.Remove (allRoad [i]);
+					i--;
 				}
 			}
 		}
@@ -715,6 +720,7 @@ public class Manager : MonoBehaviour {
 				if (allGrass [i].transform.position.z + destroyConst < gameObject.transform.position.z) {
 					Destroy (allGrass [i]);
 					allGrass.Remove (allGrass [i]);
+					i--;
 				}
 			}
 		}
@@ -726,6 +732,7 @@ public class Manager : MonoBehaviour {
 					Destroy (stationArray [i]);
 					stationArray.Remove (stationArray [i]);
 					runTrain = true;
+					i--;
 				}
 			}
 		}
@@ -734,6 +741,7 @@ public class Manager : MonoBehaviour {
 				if (trafficLightArray [i].transform.position.z + destroyConst < gameObject.transform.position.z) {
 					Destroy (trafficLightArray [i]);
 					trafficLightArray.Remove (trafficLightArray [i]);
+					i--;
 				}
 			}
 		}
@@ -808,7 +816,10 @@ public class Manager : MonoBehaviour {
 	private IEnumerator repeatRoadWait(float waitTime)
 	{
 		yield return new WaitForSeconds (waitTime);
-		repeatRoad ();
+		// Стоим - ничего не добавляем
+		if (speedCamera > 0 && !fullStop) {
+			repeatRoad ();
+		}
 		float time;
 		if (speedCamera > 80) {
 			time = 0.1f;
@@ -830,7 +841,9 @@ public class Manager : MonoBehaviour {
 	private IEnumerator addBlockWait(float waitTime)
 	{
 		yield return new WaitForSeconds (waitTime);
-		addBlock ();
+		if (speedCamera > 0 && !fullStop) {
+			addBlock ();
+		}
 		float time;
 		if (speedCamera > 80) {
 			time = 0.1f;
