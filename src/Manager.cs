@@ -284,10 +284,10 @@ public class Manager : MonoBehaviour {
 		if (!mainMenu.activeSelf) {
 			// Fades the idle sound in at 0.2 per second up to 0.6. After Reset sets it to 0, that
 			// takes about 3 s.
-			float log = waitS.volume;
-			if (log < 0.6) {
-				log += 0.2f * Time.deltaTime;
-				waitS.volume = log;
+			float volume = waitS.volume;
+			if (volume < 0.6) {
+				volume += 0.2f * Time.deltaTime;
+				waitS.volume = volume;
 			}
 		}
 
