@@ -481,13 +481,11 @@ public class Manager : MonoBehaviour {
 				
 				if (speedCamera < 20) {
 					
-						float x = 80;
-						float y = 15;
 						// The stop window runs from 80 units before the station to 15 past it, and
 						// only below speed 20. For a station at z 2050, the camera must be between
 						// 1970 and 2065.
-						if (stationArray [i].transform.position.z - x <= gameObject.transform.position.z) {
-							if (stationArray [i].transform.position.z + y >= gameObject.transform.position.z) {
+						if (stationArray [i].transform.position.z - 80 <= gameObject.transform.position.z) {
+							if (stationArray [i].transform.position.z + 15 >= gameObject.transform.position.z) {
 								stopTrainStation ();
 							}
 						}
