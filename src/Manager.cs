@@ -1268,8 +1268,7 @@ public class Manager : MonoBehaviour {
 		}
 
 
-		int countM = PlayerPrefs.GetInt ("countmoney");
-		countMoney.GetComponent<SmoothCounter> ().setTo = countM;
+		countMoney.GetComponent<SmoothCounter> ().setTo = PlayerPrefs.GetInt ("countmoney");
 
 		showAd ();
 	}
